@@ -189,12 +189,13 @@ public static class Scenes {
 		if (map == 1) aiMoveTraffic(); else cityBlock();
 	}
 
-	// The light faces the traffic that drives in its forward direction; Front stands at the kerb.
+	// The light faces the traffic that drives in its forward direction and spans both its lanes;
+	// Front stands at the kerb.
 	static void trafficLight(string name, Transform parent, Vector3 pos, float yaw, bool red) {
 		GameObject light = obj(name, parent, pos, yaw);
 		TrafficLightsEU lights = light.AddComponent<TrafficLightsEU>();
 		lights.red = red;
-		SphereCollider trigger = collider("LightViolation", light.transform, new Vector3(0, 1.5f, 0), 3, "LightViolation", 13);
+		SphereCollider trigger = collider("LightViolation", light.transform, new Vector3(0, 1.5f, 0), 5, "LightViolation", 13);
 		trigger.isTrigger = true;
 		trigger.gameObject.AddComponent<LightViolation>();
 		obj("Front", trigger.transform, new Vector3(-8, 1.5f, 0), 180);
@@ -256,7 +257,7 @@ public static class Scenes {
 		Transform block = obj("TrafficLoop", null, new Vector3(1100, 0, 0), 0).transform;
 		Transform[] points = loop(block, new Vector3(1000, 0, -100), 200, 4);
 		points[6].gameObject.tag = "WaitTrafficLight";
-		trafficLight("TrafficLight2", block, new Vector3(103, 0, 20), 0, false);
+		trafficLight("TrafficLight2", block, new Vector3(106, 0, 20), 0, false);
 		for (int i = 1; i <= 4; i++) {
 			GameObject car = obj("Car" + i, null);
 			obj("FrontPos", car.transform, new Vector3(0, 0, 2.5f), 0);
@@ -277,7 +278,7 @@ public static class Scenes {
 			c.radius = 1;
 			p.gameObject.layer = 10;
 		}
-		trafficLight("TrafficLight2", block.transform, new Vector3(103, 0, 20), 0, false);
+		trafficLight("TrafficLight2", block.transform, new Vector3(105, 0, 20), 0, false);
 
 		GameObject car = Engine.prefab(obj("Car", null));
 		obj("FrontPos", car.transform, new Vector3(0, 0, 2), 0);
