@@ -26,6 +26,6 @@ public class WarningTextManager : MonoBehaviour {
 
 	public void printMessage(string msg){
 		text.text = msg;
-		hideTime = Time.time + 3.0f;
+		hideTime = Time.time + 5.0f;
 	}
 }
