@@ -86,7 +86,6 @@ public static class Program {
 	static object convert(string arg, Type type) {
 		if (type == typeof(int)) return int.Parse(arg);
 		if (type == typeof(bool)) return bool.Parse(arg);
-		if (type == typeof(float)) return number(arg);
 		return arg;
 	}
 

@@ -333,7 +333,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum KeyCode { None, Escape, Space, Return }
+	public enum KeyCode { None, Escape }
 
 	public static class Input {
 		public static bool GetKey(KeyCode key) {

@@ -225,10 +225,6 @@ namespace UnityEngine {
 			generator = new System.Random(seed);
 		}
 
-		public static float value {
-			get { return (float)generator.NextDouble(); }
-		}
-
 		// Max is exclusive; with max below min the range runs the other way.
 		public static int Range(int min, int max) {
 			if (min == max) return min;

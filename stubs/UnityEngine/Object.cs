@@ -70,9 +70,6 @@ namespace UnityEngine {
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") {
-		}
-
 		public GameObject(string name) {
 			this.name = name;
 			add(new Transform());
@@ -81,10 +78,6 @@ namespace UnityEngine {
 
 		public Transform transform {
 			get { return (Transform)components[0]; }
-		}
-
-		public GameObject gameObject {
-			get { return this; }
 		}
 
 		public bool activeSelf {
@@ -156,11 +149,6 @@ namespace UnityEngine {
 			set { owner.name = value; }
 		}
 
-		public string tag {
-			get { return owner.tag; }
-			set { owner.tag = value; }
-		}
-
 		public Rigidbody rigidbody {
 			get { return GetComponent<Rigidbody>(); }
 		}
@@ -207,10 +195,6 @@ namespace UnityEngine {
 			Coroutine c = new Coroutine { routine = routine, owner = this };
 			if (Engine.advance(c)) Engine.coroutines.Add(c);
 			return c;
-		}
-
-		public void StopAllCoroutines() {
-			Engine.coroutines.RemoveAll(c => c.owner == this);
 		}
 
 		// Unity calls its messages on a script whatever their access; so does this.

@@ -63,10 +63,6 @@ namespace UnityEngine {
 			get { return children.Count; }
 		}
 
-		public Transform GetChild(int i) {
-			return children[i];
-		}
-
 		public Transform FindChild(string n) {
 			foreach (Transform t in children) {
 				if (t && t.name == n) return t;
