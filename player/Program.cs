@@ -16,8 +16,7 @@ public static class Program {
 	public static void Main(string[] args) {
 		Scenes.register();
 		Engine.reset("playerprefs.txt", Environment.TickCount);
-		Engine.loadScene(args.Length > 0 ? args[0] : "MainMenu");
-		Engine.update();
+		command("load " + (args.Length > 0 ? args[0] : "MainMenu"));
 		Engine.print("Scene " + Engine.sceneName + ". Commands: click OBJECT METHOD [ARG], key KEY, drive SPEED, turn DEGREES, goto OBJECT, wait SECONDS, load SCENE, look.");
 		string line;
 		while (!Engine.quit && (line = Console.ReadLine()) != null) {
@@ -35,7 +34,7 @@ public static class Program {
 				case "turn": turn(number(w[1])); break;
 				case "goto": place(w[1]); break;
 				case "wait": Engine.run(number(w[1])); break;
-				case "load": Engine.loadScene(w[1]); Engine.update(); break;
+				case "load": Application.LoadLevel(w[1]); frame(); break;
 				case "look": Engine.print(look()); break;
 				default: Engine.print("Unknown command: " + w[0]); break;
 			}
