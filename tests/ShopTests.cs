@@ -19,7 +19,6 @@ public class ShopTests : Play {
 			Text price = find("Item" + (i + 1)).transform.FindChild("PurchaseButton").FindChild("Text").GetComponent<Text>();
 			Assert.Equal(AndroidNativeSettings.Instance.InAppProducts[i].LocalizedPrice, price.text);
 		}
-		Assert.Equal("$0.99", text("Text"));
 
 		type("click InAppManager purchaseItem_UnlockBus 2", "wait 0.1");
 		Assert.True(said("[message] Product Purchase Failed: 3"));

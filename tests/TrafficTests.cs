@@ -41,7 +41,6 @@ public class TrafficTests : Play {
 				last[c] = c.position.z;
 			}
 		}
-		System.Console.WriteLine(string.Join(",", waited.Values));
 		Assert.Contains(waited.Values, frames => frames > 10 / Engine.step);
 	}
 
