@@ -46,12 +46,8 @@ namespace UnityEngine {
 
 		// Clears the world, the clock and the prefs (kept in memory at the path given).
 		public static void reset(string prefsPath, int seed) {
-			foreach (GameObject g in objects.ToArray()) kill(g);
-			objects.Clear();
-			coroutines.Clear();
-			doomed.Clear();
+			clearScene();
 			keys.Clear();
-			Physics.reset();
 			output.Clear();
 			errors = 0;
 			quit = false;
@@ -72,8 +68,8 @@ namespace UnityEngine {
 			pendingScene = name;
 		}
 
-		public static void loadScene(string name) {
-			pendingScene = null;
+		// Destroys every object of the scene, each root with its children, once.
+		static void clearScene() {
 			foreach (GameObject g in objects.ToArray()) {
 				if (g.transform.parent == null) kill(g);
 			}
@@ -81,6 +77,11 @@ namespace UnityEngine {
 			coroutines.Clear();
 			doomed.Clear();
 			Physics.reset();
+		}
+
+		public static void loadScene(string name) {
+			pendingScene = null;
+			clearScene();
 			sceneName = name;
 			loads++;
 			building = true;
