@@ -1,15 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
 /// The start: does the part of Unity's player. Loads a scene, then reads one command a line from
-/// standard input (a tap, a key, the driver's hands on the bus, waiting, looking) and prints what
-/// happens.
+/// standard input (a tap on a button on screen, a key, the driver's hands on the bus, waiting,
+/// looking) and prints what happens.
 /// </summary>
 public static class Program {
 
@@ -17,7 +18,7 @@ public static class Program {
 		Scenes.register();
 		Engine.reset("playerprefs.txt", Environment.TickCount);
 		command("load " + (args.Length > 0 ? args[0] : "MainMenu"));
-		Engine.print("Scene " + Engine.sceneName + ". Commands: click OBJECT METHOD [ARG], key KEY, drive SPEED, turn DEGREES, goto OBJECT, wait SECONDS, load SCENE, look.");
+		Engine.print("Scene " + Engine.sceneName + ". Commands: click BUTTON, press BUTTON, release BUTTON, key KEY, drive SPEED, turn DEGREES, goto OBJECT, wait SECONDS, load SCENE, look.");
 		string line;
 		while (!Engine.quit && (line = Console.ReadLine()) != null) {
 			if (line.Trim().Length > 0) command(line.Trim());
@@ -28,7 +29,9 @@ public static class Program {
 		string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		try {
 			switch (w[0]) {
-				case "click": click(w[1], w[2], w.Length > 3 ? string.Join(" ", w.Skip(3)) : null); break;
+				case "click": tap(w[1], b => b.onClick.Invoke()); break;
+				case "press": tap(w[1], b => b.GetComponent<EventTrigger>()?.OnPointerDown(null)); break;
+				case "release": tap(w[1], b => b.GetComponent<EventTrigger>()?.OnPointerUp(null)); break;
 				case "key": Engine.pressKey(Enum.Parse<KeyCode>(w[1], true)); frame(); break;
 				case "drive": busBody().velocity = bus().forward * number(w[1]); break;
 				case "turn": turn(number(w[1])); break;
@@ -53,26 +56,22 @@ public static class Program {
 		return g;
 	}
 
-	// A tap: calls the public method on a component of the object, as the button's OnClick would,
-	// then lets one frame run.
-	static void click(string objectName, string method, string arg) {
-		GameObject g = find(objectName);
-		int count = arg == null ? 0 : 1;
-		foreach (Component c in g.GetComponents<Component>()) {
-			MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-				.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == count);
-			if (m == null) continue;
-			object[] values = count == 0 ? new object[0] : new[] { convert(arg, m.GetParameters()[0].ParameterType) };
-			try {
-				m.Invoke(c, values);
-			} catch (TargetInvocationException e) {
-				Engine.errors++;
-				Engine.print("Exception: " + e.InnerException.GetType().Name + ": " + e.InnerException.Message);
-			}
-			frame();
-			return;
+	// The buttons on screen by the names look lists: ROW/BUTTON where a name repeats.
+	static Dictionary<string, Button> buttons() {
+		Button[] shown = Engine.liveObjects.Select(g => g.GetComponent<Button>()).Where(b => b != null).ToArray();
+		return shown.ToDictionary(b => shown.Count(o => o.name == b.name) > 1 ? b.transform.parent.name + "/" + b.name : b.name);
+	}
+
+	// A tap on a button on screen: runs what the scene wired to it, then lets one frame run.
+	static void tap(string name, Action<Button> action) {
+		if (!buttons().TryGetValue(name, out Button b)) throw new InvalidOperationException("no button " + name + " on screen");
+		try {
+			action(b);
+		} catch (Exception e) {
+			Engine.errors++;
+			Engine.print("Exception: " + e.GetType().Name + ": " + e.Message);
 		}
-		throw new InvalidOperationException(objectName + " has no method " + method + " taking " + count + " argument(s)");
+		frame();
 	}
 
 	// One frame; when it loaded a scene, that scene's first frame too, as Unity shows no scene before its Start.
@@ -80,12 +79,6 @@ public static class Program {
 		int loads = Engine.loads;
 		Engine.update();
 		if (Engine.loads != loads) Engine.update();
-	}
-
-	static object convert(string arg, Type type) {
-		if (type == typeof(int)) return int.Parse(arg);
-		if (type == typeof(bool)) return bool.Parse(arg);
-		return arg;
 	}
 
 	static Transform bus() {
@@ -121,7 +114,7 @@ public static class Program {
 			s.AppendLine("bus at " + b.position + " heading " + b.eulerAngles.y.ToString("F0") + ", speed " + GameManager.ins.getSpeed().ToString("F1") + ", gear " + GameManager.ins.getGear());
 		}
 		s.AppendLine("texts: " + string.Join(" | ", live.Select(g => g.GetComponent<Text>()).Where(t => t != null && t.enabled && t.text.Length > 0).Select(t => t.name + " \"" + t.text.Replace("\n", " ") + "\"")));
-		s.AppendLine("buttons: " + string.Join(", ", live.Where(g => g.GetComponent<Button>() != null).Select(g => g.name)));
+		s.AppendLine("buttons: " + string.Join(", ", buttons().Keys));
 		s.AppendLine("images: " + string.Join(", ", live.Where(g => g.GetComponent<Button>() == null && g.GetComponent<Image>() != null && g.GetComponent<Image>().enabled)
 			.Select(g => g.transform.parent != null && g.transform.parent.GetComponent<Button>() != null ? g.transform.parent.name + "/" + g.name : g.name)));
 		s.AppendLine("sounds: " + string.Join(", ", live.Select(g => g.GetComponent<AudioSource>()).Where(a => a != null && a.isPlaying).Select(a => a.name + " at volume " + a.volume.ToString("F2"))));

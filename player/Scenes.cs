@@ -1,10 +1,13 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
 /// The game's scenes, built in code as Unity's scene files would hold them: objects, components and
-/// the fields an inspector would set. Art is left out; lamps and indicators are blank renderers.
+/// the fields and button OnClicks an inspector would set. Art is left out; lamps and indicators are
+/// blank renderers.
 /// </summary>
 public static class Scenes {
 
@@ -43,6 +46,23 @@ public static class Scenes {
 		return b;
 	}
 
+	// A button whose OnClick runs the call.
+	static Button button(string name, Transform parent, UnityAction onClick) {
+		Button b = button(name, parent);
+		b.onClick.AddListener(onClick);
+		return b;
+	}
+
+	// A held button: its EventTrigger runs down on pointer down and up on pointer up.
+	static void heldButton(string name, Transform parent, UnityAction down, UnityAction up) {
+		EventTrigger t = button(name, parent).gameObject.AddComponent<EventTrigger>();
+		foreach ((EventTriggerType id, UnityAction call) in new[] { (EventTriggerType.PointerDown, down), (EventTriggerType.PointerUp, up) }) {
+			EventTrigger.Entry entry = new EventTrigger.Entry { eventID = id };
+			entry.callback.AddListener(data => call());
+			t.triggers.Add(entry);
+		}
+	}
+
 	static Transform lamp(string name, Transform parent) {
 		GameObject g = obj(name, parent);
 		g.AddComponent<MeshRenderer>();
@@ -61,11 +81,11 @@ public static class Scenes {
 
 	static void mainMenu() {
 		Transform canvas = obj("Canvas", null).transform;
-		button("PlayButton", canvas);
-		button("ResetButton", canvas);
-		button("RateButton", canvas);
-		button("LikeButton", canvas);
 		MainMenuManager menu = obj("MainMenuManager", null).AddComponent<MainMenuManager>();
+		button("PlayButton", canvas, menu.levelSelect);
+		button("ResetButton", canvas, menu.resetGame);
+		button("RateButton", canvas, menu.rateGame);
+		button("LikeButton", canvas, menu.facebookLike);
 		menu.loadingImage = image("LoadingImage", canvas);
 	}
 
@@ -75,38 +95,44 @@ public static class Scenes {
 
 		LevelSelectManager levels = obj("LevelSelectManager", null).AddComponent<LevelSelectManager>();
 		levels.loadingImage = image("LoadingImage", canvas);
-		levels.randomMissionButton = button("RandomMissionButton", canvas);
-		button("FreeDrivingButton", canvas);
-		button("ShopButton", canvas);
+		levels.randomMissionButton = button("RandomMissionButton", canvas, levels.loadRandomMission);
+		button("FreeDrivingButton", canvas, levels.loadFreeDriving);
+		button("BackButton", canvas, levels.loadVehicleSelect);
 		for (int i = 1; i <= 12; i++) {
-			LevelButton level = button("Level_" + i, canvas).gameObject.AddComponent<LevelButton>();
+			int n = i;
+			UnityAction load = n <= 6 ? () => levels.loadMap1Level(n) : () => levels.loadMap2Level(n);
+			LevelButton level = button("Level_" + i, canvas, load).gameObject.AddComponent<LevelButton>();
 			level.image = level.GetComponent<Image>();
 			level.lockedImage = image("Lock", level.transform);
 		}
 
 		FeedbackWindow feedback = obj("FeedbackWindow", null).AddComponent<FeedbackWindow>();
 		feedback.windowBackground = image("FeedbackBackground", canvas);
-		feedback.acceptButton = button("FeedbackAcceptButton", feedback.windowBackground.transform);
+		feedback.acceptButton = button("FeedbackAcceptButton", feedback.windowBackground.transform, () => feedback.show(false));
 		feedback.text = text("FeedbackText", feedback.windowBackground.transform, "");
 
 		InAppWindow shop = obj("InAppWindow", null).AddComponent<InAppWindow>();
+		InAppManager inApp = obj("InAppManager", null).AddComponent<InAppManager>();
+		button("ShopButton", canvas, () => shop.show(true));
 		Transform window = (shop.windowBackground = image("ShopBackground", canvas)).transform;
 		shop.windowText = text("ShopText", window, "Shop");
-		shop.backButton = button("ShopBackButton", window);
+		shop.backButton = button("ShopBackButton", window, () => shop.show(false));
 		shop.titleText = text("ShopTitleText", window, "");
 		shop.detailText = text("ShopDetailText", window, "");
 		shop.loadingText = text("ShopLoadingText", window, "Loading products...");
 		shop.responseText = text("ShopResponseText", window, "");
-		shop.loadingImage = image("ShopLoadingImage", window);
+		shop.loadingImage = image("ShopLoadingImage", shop.loadingText.transform);
 		string[] items = { "Remove Ads", "Bus #2", "Bus #3", "Bus #4", "Bus #5", "Bus #6", "Bus #7", "Bus #8" };
 		shop.InAppItemPrefabs = new Transform[items.Length];
 		for (int i = 0; i < items.Length; i++) {
 			Transform row = image("Item" + (i + 1), window).transform;
 			text("ItemTitle" + (i + 1), row, items[i]);
-			text("Text", button("PurchaseButton", row).transform, "");
+			int bus = i + 1;
+			UnityAction purchase = bus == 1 ? inApp.purchaseItem_RemoveAds : () => inApp.purchaseItem_UnlockBus(bus);
+			text("Text", button("PurchaseButton", row, purchase).transform, "");
 			shop.InAppItemPrefabs[i] = row;
 		}
-		obj("InAppManager", null).AddComponent<InAppManager>().productsText = text("ProductsText", window, "");
+		inApp.productsText = text("ProductsText", window, "");
 
 		obj("VehicleSelectManager", null).AddComponent<VehicleSelectManager>();
 		obj("GameManager", null).AddComponent<GameManager>();
@@ -142,11 +168,16 @@ public static class Scenes {
 		obj("WarningText", canvas).AddComponent<Text>().gameObject.AddComponent<WarningTextManager>();
 		BonusWindow bonus = obj("BonusWindow", null).AddComponent<BonusWindow>();
 		bonus.windowBackground = image("BonusBackground", canvas);
-		bonus.acceptButton = button("BonusAcceptButton", bonus.windowBackground.transform);
-		bonus.oneTimeBonusButton = button("OneTimeBonusButton", bonus.windowBackground.transform);
+		bonus.acceptButton = button("BonusAcceptButton", bonus.windowBackground.transform, () => bonus.show(false));
+		bonus.oneTimeBonusButton = button("OneTimeBonusButton", bonus.windowBackground.transform, bonus.dontShowBonusAgain);
 		bonus.text = text("BonusText", bonus.windowBackground.transform, "");
 
 		Transform bus = playerBus(map == 2);
+		BusDoors doors = bus.FindChild("Doors").GetComponent<BusDoors>();
+		button("OpenDoorsButton", canvas, () => doors.openCloseDoors(true));
+		button("CloseDoorsButton", canvas, () => doors.openCloseDoors(false));
+		Horn horn = bus.FindChild("Horn").GetComponent<Horn>();
+		heldButton("HornButton", canvas, horn.startHorn, horn.stopHorn);
 
 		// Stops stand beside the road north of the start, 100 apart.
 		GameObject passenger = Engine.prefab(obj("Passenger", null));

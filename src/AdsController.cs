@@ -48,6 +48,7 @@ public class AdsController : MonoBehaviour {
 	
 	void OnDestroy(){
 		if(interstitial != null) interstitial.Destroy();
+		interstitial = null;
 		if(bannerView != null) bannerView.Destroy();
 	}
 	

@@ -65,6 +65,11 @@ public class GameManager : MonoBehaviour {
 		if(timeLeft <= 0.0f){
 			WarningTextManager.ins.printMessage("Time is up!");
 			state = State.Idle;
+
+			if(AdsController.ins != null){
+				AdsController.ins.showBanner();
+				AdsController.ins.showInterstitialImmediate();
+			}
 		}
 	}
 
@@ -122,10 +127,10 @@ public class GameManager : MonoBehaviour {
 		state = previousState;
 	}
 
-	// Called every frame while the doors are open; a stop is served once.
+	// Called every frame while the doors are open; a stop is served once, to a standing bus.
 	public void startLoadingPassengers(){
 		if(bus == null || state != State.Running || loading || currentBusStop == null) return;
-		if((bus.position - currentBusStop.position).magnitude > 10.0f) return;
+		if((bus.position - currentBusStop.position).magnitude > 10.0f || getSpeed() >= 1.0f) return;
 
 		loading = true;
 		BusStopManager stop = currentBusStop.GetComponent<BusStopManager>();
@@ -156,8 +161,10 @@ public class GameManager : MonoBehaviour {
 		passengersOnBoard--;
 	}
 
+	// A level whose time is up is not completed.
 	public void OnPassengersUnLoaded(){
 		LoadingText.ins.showUnloading(false);
+		if(timeLeft <= 0.0f) return;
 
 		if(!randomMission && !freeDriving){
 			PlayerPrefs.SetInt("levelUnlocked" + (currentLevel + 1), 1);
@@ -166,6 +173,9 @@ public class GameManager : MonoBehaviour {
 		WarningTextManager.ins.printMessage("Level completed!");
 		state = State.Idle;
 
-		if(AdsController.ins != null) AdsController.ins.showInterstitial();
+		if(AdsController.ins != null){
+			AdsController.ins.showBanner();
+			AdsController.ins.showInterstitial();
+		}
 	}
 }

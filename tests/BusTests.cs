@@ -7,10 +7,10 @@ public class BusTests : Play {
 	public void doorsOpenInwardOnMapOneAndOutwardOnMapTwo() {
 		playLevel(1);
 		BusDoors doors = find("Doors").GetComponent<BusDoors>();
-		type("click Doors openCloseDoors true", "wait 3");
+		type("click OpenDoorsButton", "wait 3");
 		Assert.InRange(doors.doorPivot1.localEulerAngles.y, 80, 90);
 		Assert.InRange(doors.doorPivot2.localEulerAngles.y, 270, 280);
-		type("click Doors toggleDoors", "wait 5");
+		type("click CloseDoorsButton", "wait 5");
 		Assert.True(doors.doorPivot1.localEulerAngles.y < 5);
 		Assert.True(doors.doorPivot2.localEulerAngles.y > 355);
 
@@ -18,12 +18,12 @@ public class BusTests : Play {
 		PlayerPrefs.Save();
 		playLevel(7);
 		doors = find("Doors").GetComponent<BusDoors>();
-		type("click Doors openCloseDoors true", "wait 4");
+		type("click OpenDoorsButton", "wait 4");
 		Assert.Equal(doors.door1Max_X, doors.doorPivot1.localPosition.x, 1);
 		Assert.Equal(doors.door1Max_Z, doors.doorPivot1.localPosition.z, 1);
 		Assert.Equal(doors.door2Max_Z, doors.doorPivot2.localPosition.z, 1);
 		Assert.Equal(doors.door1Start_Y, doors.doorPivot1.localPosition.y, 3);
-		type("click Doors openCloseDoors false", "wait 6");
+		type("click CloseDoorsButton", "wait 6");
 		Assert.Equal(doors.door1Start_Z, doors.doorPivot1.localPosition.z, 1);
 		Assert.Equal(doors.door1Start_X, doors.doorPivot1.localPosition.x, 1);
 	}
@@ -32,10 +32,10 @@ public class BusTests : Play {
 	public void hornPlaysAndFadesOut() {
 		playLevel(1);
 		AudioSource horn = find("Horn").GetComponent<AudioSource>();
-		type("click Horn startHorn");
+		type("press HornButton");
 		Assert.True(horn.isPlaying);
 		Assert.Equal(1, horn.volume);
-		type("click Horn stopHorn", "wait 0.1");
+		type("release HornButton", "wait 0.1");
 		Assert.InRange(horn.volume, 0.1f, 0.9f);
 		type("wait 0.3");
 		Assert.Equal(0, horn.volume);

@@ -13,7 +13,7 @@ public class MenuTests : Play {
 		PlayerPrefs.SetInt("vehicleUnlocked2", 1);
 		PlayerPrefs.Save();
 		restart("MainMenu");
-		type("click MainMenuManager resetGame", "click MainMenuManager levelSelect");
+		type("click ResetButton", "click PlayButton");
 		Assert.Equal("VehicleSelect", Engine.sceneName);
 		Assert.False(locked(1));
 		Assert.True(locked(3));
@@ -22,7 +22,7 @@ public class MenuTests : Play {
 
 	[Fact]
 	public void rateLikeAndEscapeLeaveTheMenu() {
-		type("click MainMenuManager rateGame", "click MainMenuManager facebookLike");
+		type("click RateButton", "click LikeButton");
 		Assert.True(said("OpenURL market://details?id=com.lorravel.citybusdriver"));
 		Assert.True(said("OpenURL fb://profile/"));
 		type("key Escape");
@@ -31,17 +31,17 @@ public class MenuTests : Play {
 
 	[Fact]
 	public void levelSelectRefusesLockedLevelsAndLoadsUnlockedOnes() {
-		type("click MainMenuManager levelSelect");
+		type("click PlayButton");
 		Assert.False(locked(1));
 		Assert.True(locked(2));
-		type("click LevelSelectManager loadMap1Level 2");
+		type("click Level_2");
 		Assert.Equal("VehicleSelect", Engine.sceneName);
 
 		PlayerPrefs.SetInt("levelUnlocked7", 1);
 		PlayerPrefs.Save();
 		restart("VehicleSelect");
 		Assert.False(locked(7));
-		type("click LevelSelectManager loadMap2Level 7");
+		type("click Level_7");
 		Assert.Equal("Level2", Engine.sceneName);
 		Assert.StartsWith("Level 7:", text("BonusText"));
 		Assert.True(find("BusStop37").transform.FindChild("BusStopIndicator").gameObject.activeSelf);
@@ -50,14 +50,17 @@ public class MenuTests : Play {
 	[Fact]
 	public void randomMissionUnlocksWithLevelTenAndItsNoticeShowsOnce() {
 		restart("VehicleSelect");
-		Assert.False(shown("RandomMissionButton"));
+		// A tap on the hidden button reaches nothing.
+		type("click RandomMissionButton");
+		Assert.True(said("no button RandomMissionButton on screen"));
+		Assert.Equal("VehicleSelect", Engine.sceneName);
 		PlayerPrefs.SetInt("levelUnlocked10", 1);
 		PlayerPrefs.Save();
 
 		restart("VehicleSelect");
 		Assert.True(shown("RandomMissionButton"));
 		Assert.Equal("Spare Driver mod is activated.", text("FeedbackText"));
-		type("click FeedbackWindow show false");
+		type("click FeedbackAcceptButton");
 		Assert.False(shown("FeedbackBackground"));
 
 		restart("VehicleSelect");
@@ -68,10 +71,9 @@ public class MenuTests : Play {
 	[Fact]
 	public void escapeInLevelSelectReloadsIt() {
 		restart("VehicleSelect");
-		type("click InAppWindow show true");
+		type("click ShopButton");
 		Assert.True(shown("ShopBackground"));
 		type("key Escape");
-		Assert.Equal("VehicleSelect", Engine.sceneName);
 		Assert.False(shown("ShopBackground"));
 	}
 

@@ -19,7 +19,6 @@ public abstract class Play : IDisposable {
 		Scenes.register();
 		Engine.printer = line => { };
 		AndroidInAppPurchaseManager.resetForTest();
-		AdsController.interstitial = null;
 		restart("MainMenu");
 	}
 
@@ -42,11 +41,11 @@ public abstract class Play : IDisposable {
 	// From level select into a level, its briefing closed.
 	protected void playLevel(int level) {
 		restart("VehicleSelect");
-		type(level > 6 ? "click LevelSelectManager loadMap2Level " + level : "click LevelSelectManager loadMap1Level " + level, "click BonusWindow show false");
+		type("click Level_" + level, "click BonusAcceptButton");
 	}
 
 	protected void serve(string stop) {
-		type("goto " + stop, "click Doors openCloseDoors true", "wait 8", "click Doors openCloseDoors false", "wait 2");
+		type("goto " + stop, "click OpenDoorsButton", "wait 8", "click CloseDoorsButton", "wait 2");
 	}
 
 	// Runs frames until the condition holds; false if it never did within the time.

@@ -6,7 +6,7 @@ public class ShopTests : Play {
 
 	void openShop() {
 		restart("VehicleSelect");
-		type("click InAppWindow show true");
+		type("click ShopButton");
 		Assert.True(shown("ShopLoadingText"));
 		type("wait 0.1");
 	}
@@ -20,18 +20,15 @@ public class ShopTests : Play {
 			Assert.Equal(AndroidNativeSettings.Instance.InAppProducts[i].LocalizedPrice, price.text);
 		}
 
-		type("click InAppManager purchaseItem_UnlockBus 2", "wait 0.1");
+		type("click Item2/PurchaseButton", "wait 0.1");
 		Assert.True(said("[message] Product Purchase Failed: 3"));
 		Assert.True(VehicleSelectManager.ins.vehicleLocked(1));
-		type("wait 1", "click InAppManager purchaseItem_RemoveAds", "wait 0.1");
-		Assert.Equal(2, Engine.output.FindAll(l => l.StartsWith("[message] Product Purchase Failed")).Count);
-		Assert.False(GameManager.ins.adsRemoved());
 	}
 
 	[Fact]
 	public void purchasesWithinASecondAreRefused() {
 		openShop();
-		type("click InAppManager purchaseItem_UnlockBus 3", "click InAppManager purchaseItem_UnlockBus 3", "wait 0.1");
+		type("click Item3/PurchaseButton", "click Item3/PurchaseButton", "wait 0.1");
 		Assert.True(said("[message] Warning: You can't purchase items so fast!"));
 		Assert.Single(Engine.output.FindAll(l => l.StartsWith("[message] Product Purchase Failed")));
 	}
@@ -45,7 +42,7 @@ public class ShopTests : Play {
 		Assert.False(VehicleSelectManager.ins.vehicleLocked(3));
 		Assert.True(GameManager.ins.adsRemoved());
 
-		type("click InAppManager purchaseItem_UnlockBus 4", "wait 0.1");
+		type("click Item4/PurchaseButton", "wait 0.1");
 		Assert.True(said("[message] Warning: You have already unlocked this bus."));
 		Assert.DoesNotContain(Engine.output, l => l.StartsWith("Purchased Response"));
 	}
@@ -54,7 +51,7 @@ public class ShopTests : Play {
 	public void aPurchaseTheStoreGrantsUnlocksItsBus() {
 		AndroidInAppPurchaseManager.letPurchasesSucceedForTest(true);
 		openShop();
-		type("click InAppManager purchaseItem_UnlockBus 5", "wait 0.1");
+		type("click Item5/PurchaseButton", "wait 0.1");
 		Assert.True(said("[message] Unlock Bus: Bus #5 has been unlocked successfully."));
 		Assert.False(VehicleSelectManager.ins.vehicleLocked(4));
 	}

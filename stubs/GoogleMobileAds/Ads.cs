@@ -59,12 +59,13 @@ namespace GoogleMobileAds.Api {
 	public class InterstitialAd {
 
 		bool loaded;
+		bool destroyed;
 
 		public InterstitialAd(string adUnitId) {
 		}
 
 		public void LoadAd(AdRequest request) {
-			loaded = true;
+			loaded = !destroyed;
 		}
 
 		public bool IsLoaded() {
@@ -72,11 +73,15 @@ namespace GoogleMobileAds.Api {
 		}
 
 		public void Show() {
+			if (!loaded) return;
 			Engine.print("[ad] interstitial shown");
 			loaded = false;
 		}
 
+		// A destroyed ad no longer loads or shows.
 		public void Destroy() {
+			destroyed = true;
+			loaded = false;
 		}
 	}
 }

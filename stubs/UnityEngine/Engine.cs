@@ -286,11 +286,10 @@ namespace UnityEngine {
 			return to;
 		}
 
-		// Serialized fields only: public ones and those marked [SerializeField].
+		// Serialized fields only: the public ones.
 		static void copyFields(MonoBehaviour from, MonoBehaviour to, Dictionary<Object, Object> map) {
 			for (Type t = from.GetType(); t != typeof(MonoBehaviour); t = t.BaseType) {
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)) {
 					f.SetValue(to, remap(f.GetValue(from), map));
 				}
 			}
@@ -305,10 +304,6 @@ namespace UnityEngine {
 			}
 			return value;
 		}
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class SerializeField : Attribute {
 	}
 
 	public class WaitForSeconds {
@@ -334,7 +329,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum KeyCode { None, Escape }
+	public enum KeyCode { Escape }
 
 	public static class Input {
 		public static bool GetKey(KeyCode key) {

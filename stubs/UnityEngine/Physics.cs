@@ -15,7 +15,6 @@ namespace UnityEngine {
 
 	public class Collider : Component {
 
-		public bool enabled = true;
 		public bool isTrigger;
 
 		public Rigidbody attachedRigidbody {
@@ -32,7 +31,6 @@ namespace UnityEngine {
 		internal virtual Vector3 centerWorld { get { return transform.position; } }
 
 		internal override void copyFrom(Component other) {
-			enabled = ((Collider)other).enabled;
 			isTrigger = ((Collider)other).isTrigger;
 		}
 	}
@@ -56,7 +54,6 @@ namespace UnityEngine {
 
 		public Collider collider;
 		public float distance;
-		public Vector3 point;
 	}
 
 	public static class Physics {
@@ -68,7 +65,7 @@ namespace UnityEngine {
 			foreach (GameObject g in Engine.objects) {
 				if (!g || !g.activeInHierarchy || (layerMask & (1 << g.layer)) == 0) continue;
 				foreach (Component c in g.components) {
-					if (c is Collider col && col && col.enabled) list.Add(col);
+					if (c is Collider col && col) list.Add(col);
 				}
 			}
 			return list;
@@ -88,7 +85,6 @@ namespace UnityEngine {
 			if (t < 0 || t > maxDistance) return false;
 			hit.collider = c;
 			hit.distance = t;
-			hit.point = origin + dir * t;
 			return true;
 		}
 
