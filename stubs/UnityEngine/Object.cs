@@ -116,14 +116,6 @@ namespace UnityEngine {
 			return null;
 		}
 
-		public T[] GetComponents<T>() where T : class {
-			List<T> list = new List<T>();
-			foreach (Component c in components) {
-				if (c is T t && c) list.Add(t);
-			}
-			return list.ToArray();
-		}
-
 		public static GameObject Find(string name) {
 			foreach (GameObject g in Engine.objects) {
 				if (g && g.name == name && g.activeInHierarchy) return g;
