@@ -238,7 +238,8 @@ public class AICollision_2 : MonoBehaviour
 			}
 			if (closestColliderCar3.collider != null)
 			{
-				if (closestColliderCar.collider == null && closestColliderCar3.distance > 4f)
+				// A car within 4 units on the right still blocks.
+				if (closestColliderCar.collider == null && closestColliderCar3.distance > 4f && (closestColliderCar2.collider == null || closestColliderCar2.distance > 4f))
 				{
 					this.collision = false;
 				}

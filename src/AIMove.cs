@@ -154,9 +154,8 @@ public class AIMove : MonoBehaviour
 	private void placeCar()
 	{
 		bool good = false;
-		// Loops until a free spot is found, so with every waypoint occupied this never returns and
-		// the fallback below is never reached.
-		while (!good) {
+		// One pass: with every waypoint occupied the fallback below places the car near a random one.
+		if (!good) {
 			this.gameObject.transform.position = wayPoints[currentWayPoint].position;
 			this.gameObject.transform.rotation = wayPoints[currentWayPoint].rotation;
 			this.transform.position -= transform.forward * Random.Range(30.0f, 60.0f);
@@ -347,19 +346,27 @@ public class AIMove : MonoBehaviour
 	private void checkNextTurn()
 	{
 		int nextWayPoint = currentWayPoint + 1;
+		// Reverse cars head for the previous waypoint, against its forward and right.
+		float side = 1;
+		if (reverse) {
+			nextWayPoint = currentWayPoint - 1;
+			side = -1;
+		}
 		if (nextWayPoint >= wayPoints.Length) {
 			nextWayPoint = 0;
+		} else if (nextWayPoint == -1) {
+			nextWayPoint = wayPoints.Length - 1;
 		}
 		Transform test = wayPoints [nextWayPoint];
 		Vector3 heading = test.position - wayPoints [currentWayPoint].position;
-		Vector3 f = wayPoints [currentWayPoint].forward;
+		Vector3 f = wayPoints [currentWayPoint].forward * side;
 		float angle = Vector3.Angle (heading, f);
 		// A turn of more than 80 degrees to the next waypoint forces the lane on the inner side,
 		// picked by which point 10 units left or right of this waypoint lies nearer the next one,
 		// and blocks lane changes for 30 seconds.
 		if (angle > 80) {
-			Vector3 r = wayPoints [currentWayPoint].position + wayPoints [currentWayPoint].right * 10.0f;
-			Vector3 l = wayPoints [currentWayPoint].position + wayPoints [currentWayPoint].right * -10.0f;
+			Vector3 r = wayPoints [currentWayPoint].position + wayPoints [currentWayPoint].right * 10.0f * side;
+			Vector3 l = wayPoints [currentWayPoint].position + wayPoints [currentWayPoint].right * -10.0f * side;
 			float distanceR = (test.position - r).magnitude;
 			float distanceL = (test.position - l).magnitude;
 			if (distanceR > distanceL) {
@@ -532,10 +539,12 @@ public class AIMove : MonoBehaviour
 		if (Vector3.Distance (rightLane, this.transform.position) < Time.deltaTime * speed * 1.5f) {
 			if (reverse) {
 				if (wayPoints [currentWayPoint].CompareTag ("WaitTrafficLightReverse")) {
-					// Index is stepped before returning so the car does not stop at the same light
-					// again next frame; the wrap check below is skipped on this path, so -1 is
-					// only corrected on a later arrival.
+					// Index is stepped and wrapped before returning so the car does not stop at the
+					// same light again next frame.
 					currentWayPoint--;
+					if (currentWayPoint == -1) {
+						currentWayPoint = wayPoints.Length - 1;
+					}
 					stop ();
 					stopSlowly ();
 					collisionTime = 0;
@@ -552,6 +561,9 @@ public class AIMove : MonoBehaviour
 			}else {
 				if (wayPoints [currentWayPoint].CompareTag ("WaitTrafficLight")) {
 					currentWayPoint++;
+					if (currentWayPoint == wayPoints.Length) {
+						currentWayPoint = 0;
+					}
 					stop ();
 					stopSlowly ();
 					collisionTime = 0;

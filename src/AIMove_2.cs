@@ -178,8 +178,8 @@ public class AIMove_2 : MonoBehaviour  {
     void placeCar()
     {
          bool found = false;
-        // select waypoint w/o colliders
-        while(!found){
+        // select waypoint w/o colliders; one pass, then the fallback below
+        if(!found){
             transform.position = wayPoints[currentWayPoint].position;
             transform.rotation = wayPoints[currentWayPoint].rotation;
             transform.position -= transform.forward * Random.Range(30f, 60f);
@@ -746,9 +746,8 @@ public class AIMove_2 : MonoBehaviour  {
         if (isTightTurn(transform, wayPoints[currentWayPoint]))
         {
             turnSpeed = realSpeedBackup * 0.5f;
-            // The clamped value is discarded; turnSpeed stays half of realSpeedBackup, so with a
-            // backup of 20 a tight turn caps realSpeed at 10.
-            Mathf.Clamp(turnSpeed, 13f, 15f);
+            // Half of realSpeedBackup, kept within 13 to 15, caps realSpeed in a tight turn.
+            turnSpeed = Mathf.Clamp(turnSpeed, 13f, 15f);
             realSpeed = Mathf.Clamp(realSpeed, 0, turnSpeed);
         }
         else{

@@ -90,7 +90,7 @@ public class ArticulatedBus : MonoBehaviour {
 		// Below gear 1 with a small offset, the rear swings further and slides sideways, unless a
 		// forced brake fired this frame.
 		if(GameManager.ins.getGear() < 1 && getAngleDiff(rearBody.rigidbody.transform, rearBodyPosition) > 5.0f && speed > 2.0f && !bForcedBrake){
-			if(rearBodyPosition.transform.eulerAngles.y > rearBody.rigidbody.transform.eulerAngles.y)
+			if(Mathf.DeltaAngle(rearBody.rigidbody.transform.eulerAngles.y, rearBodyPosition.transform.eulerAngles.y) > 0.0f)
 				rearBody.rigidbody.transform.eulerAngles += new Vector3(0.0f, -10.0f * Time.deltaTime, 0.0f);
 			else
 				rearBody.rigidbody.transform.eulerAngles += new Vector3(0.0f, 10.0f * Time.deltaTime, 0.0f);

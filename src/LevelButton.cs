@@ -11,7 +11,7 @@ public class LevelButton : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		
-		locked = false;
+		locked = lockedImage.gameObject.activeSelf;
 	}
 	
 	// Update is called once per frame

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -56,6 +57,46 @@ public class TrafficTests : Play {
 		playLevel(1);
 		type("wait 11", "goto TrafficLoop");
 		carsWaitAtRedLight(find("TrafficLight2").transform);
+	}
+
+	// A car standing still, its collider two levels below its root as in the scenes.
+	static GameObject parkedCar(Vector3 position) {
+		GameObject car = new GameObject("ParkedCar");
+		GameObject c = new GameObject("collider") { tag = "AICar", layer = 12 };
+		c.transform.SetParent(new GameObject("Body").transform);
+		c.transform.parent.SetParent(car.transform);
+		c.AddComponent<SphereCollider>().radius = 10;
+		car.transform.position = position;
+		return car;
+	}
+
+	static bool standsAt(Transform car, float x, float z) {
+		return Mathf.Abs(car.position.x - x) < 8 && Mathf.Abs(car.position.z - z) < 5 && speed(car) < 1;
+	}
+
+	[Fact]
+	public async Task aiMoveCarsArePlacedOnAFullLoopAndPassLightsAtItsEnds() {
+		Engine.loadScene("Level1");
+		AIMove reverseCar = find("Car2").GetComponent<AIMove>();
+		reverseCar.reverse = true;
+		Transform[] points = reverseCar.wayPoints;
+		// Every spot a car could start from is taken.
+		List<GameObject> parked = new List<GameObject>();
+		foreach (Transform p in points) foreach (float back in new[] { 0f, 40f, 55f }) parked.Add(parkedCar(p.position - p.forward * back));
+		Task place = Task.Run(Engine.update);
+		Assert.Same(place, await Task.WhenAny(place, Task.Delay(5000)));
+		parked.ForEach(Object.Destroy);
+
+		// Lights wait at the last waypoint going forward and at the first in reverse.
+		points[15].gameObject.tag = "WaitTrafficLight";
+		points[0].gameObject.tag = "WaitTrafficLightReverse";
+		type("click BonusAcceptButton");
+		Transform[] forwardCars = cars.Where(c => !c.GetComponent<AIMove>().reverse).ToArray();
+		Assert.True(waitFor(() => forwardCars.Any(c => standsAt(c, 995, -52)), 150));
+		Assert.True(waitFor(() => standsAt(reverseCar.transform, 998, -94), 150));
+		type("wait 20");
+		Assert.Equal(0, Engine.errors);
+		Assert.False(standsAt(reverseCar.transform, 998, -94));
 	}
 
 	[Fact]

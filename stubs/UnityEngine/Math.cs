@@ -215,6 +215,12 @@ namespace UnityEngine {
 		public static float Abs(float v) {
 			return Math.Abs(v);
 		}
+
+		// The shortest turn from current to target, in -180..180.
+		public static float DeltaAngle(float current, float target) {
+			float d = ((target - current) % 360 + 360) % 360;
+			return d > 180 ? d - 360 : d;
+		}
 	}
 
 	public static class Random {
