@@ -26,8 +26,7 @@ public class AICollision : MonoBehaviour
 
 	private float getAngleDiff(Transform t1, Transform t2)
 	{
-		float result = Quaternion.Angle(t1.rotation, t2.rotation);
-		return result;
+		return Quaternion.Angle(t1.rotation, t2.rotation);
 	}
 
 	/// <summary>
@@ -37,12 +36,7 @@ public class AICollision : MonoBehaviour
 	/// </summary>
 	private bool checkColliderTag(Transform self, RaycastHit hit, string tag)
 	{
-		bool result = false;
-		if (hit.collider && hit.collider.gameObject.CompareTag(tag) && hit.collider.gameObject.transform.parent.parent != self)
-		{
-			result = true;
-		}
-		return result;
+		return hit.collider && hit.collider.gameObject.CompareTag(tag) && hit.collider.gameObject.transform.parent.parent != self;
 	}
 
 	public RaycastHit getClosestColliderCar(Vector3 rayStart, Vector3 rayEnd, float rayDist)
@@ -50,9 +44,9 @@ public class AICollision : MonoBehaviour
 		RaycastHit resultHit = default(RaycastHit);
 		// RaycastAll returns hits in no set order, so the nearest one is found by comparing
 		// distances.
-		foreach (RaycastHit item in Physics.RaycastAll(rayStart, rayEnd, rayDist))
+		foreach (RaycastHit hit in Physics.RaycastAll(rayStart, rayEnd, rayDist))
 		{
-			if (!this.checkColliderTag(base.transform, item, "AICar") && !this.checkColliderTag(base.transform, item, "PlayerBus") && !this.checkColliderTag(base.transform, item, "Human"))
+			if (!this.checkColliderTag(base.transform, hit, "AICar") && !this.checkColliderTag(base.transform, hit, "PlayerBus") && !this.checkColliderTag(base.transform, hit, "Human"))
 			{
 				continue;
 			}
@@ -61,11 +55,11 @@ public class AICollision : MonoBehaviour
 			this.collision = true;
 			if (resultHit.collider == null)
 			{
-				resultHit = item;
+				resultHit = hit;
 			}
-			else if (resultHit.distance > item.distance)
+			else if (resultHit.distance > hit.distance)
 			{
-				resultHit = item;
+				resultHit = hit;
 			}
 		}
 		return resultHit;
@@ -78,8 +72,8 @@ public class AICollision : MonoBehaviour
 		{
 			if (this.checkColliderTag(base.transform, hit, "LightViolation"))
 			{
-				Transform transform = hit.collider.gameObject.transform.FindChild("Front");
-				float angleDiff = this.getAngleDiff(transform, base.transform);
+				Transform front = hit.collider.gameObject.transform.FindChild("Front");
+				float angleDiff = this.getAngleDiff(front, base.transform);
 				// Light trigger faces count only when they point roughly opposite to the car (more
 				// than 150 degrees apart). That limits the check to lights aimed at oncoming
 				// traffic on this car's side.
@@ -140,11 +134,11 @@ public class AICollision : MonoBehaviour
 		}
 		// The sphere sits 3 units back and 3 units left of the front point, raised 2 units, with
 		// radius 4.
-		Vector3 b = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -3f + this.frontPos.right * -3f;
-		Collider[] array = Physics.OverlapSphere(b, 4f);
-		for (int i = 0; i < array.Length; i++)
+		Vector3 center = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -3f + this.frontPos.right * -3f;
+		Collider[] colliders = Physics.OverlapSphere(center, 4f);
+		for (int i = 0; i < colliders.Length; i++)
 		{
-			if (array[i].gameObject.CompareTag("PlayerBus"))
+			if (colliders[i].gameObject.CompareTag("PlayerBus"))
 			{
 				return true;
 			}
@@ -158,11 +152,11 @@ public class AICollision : MonoBehaviour
 		{
 			return false;
 		}
-		Vector3 b = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -6f;
-		Collider[] array = Physics.OverlapSphere(b, 4f);
-		for (int i = 0; i < array.Length; i++)
+		Vector3 center = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -6f;
+		Collider[] colliders = Physics.OverlapSphere(center, 4f);
+		for (int i = 0; i < colliders.Length; i++)
 		{
-			if (array[i].gameObject.CompareTag("PlayerBus"))
+			if (colliders[i].gameObject.CompareTag("PlayerBus"))
 			{
 				return true;
 			}
@@ -176,22 +170,22 @@ public class AICollision : MonoBehaviour
 		{
 			return false;
 		}
-		Vector3 b = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * 6f;
+		Vector3 center = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * 6f;
 		// Checks two zones: a larger sphere 6 units ahead and a smaller one 4 units behind the
 		// front point.
-		Collider[] array = Physics.OverlapSphere(b, 4.5f);
-		for (int i = 0; i < array.Length; i++)
+		Collider[] colliders = Physics.OverlapSphere(center, 4.5f);
+		for (int i = 0; i < colliders.Length; i++)
 		{
-			if (array[i].gameObject.CompareTag("PlayerBus"))
+			if (colliders[i].gameObject.CompareTag("PlayerBus"))
 			{
 				return true;
 			}
 		}
-		b = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -4f;
-		array = Physics.OverlapSphere(b, 2.8f);
-		for (int i = 0; i < array.Length; i++)
+		center = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -4f;
+		colliders = Physics.OverlapSphere(center, 2.8f);
+		for (int i = 0; i < colliders.Length; i++)
 		{
-			if (array[i].gameObject.CompareTag("PlayerBus"))
+			if (colliders[i].gameObject.CompareTag("PlayerBus"))
 			{
 				return true;
 			}
@@ -222,96 +216,96 @@ public class AICollision : MonoBehaviour
 		// below therefore mean roughly 12 and 5 units past the front.
 		Vector3 rayStart = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -10f;
 		Vector3 rayEnd = this.frontPos.forward;
-		RaycastHit closestColliderCar = this.getClosestColliderCar(rayStart, rayEnd, 30f);
+		RaycastHit frontHit = this.getClosestColliderCar(rayStart, rayEnd, 30f);
 		rayStart = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -1f;
 		// The diagonal rays are unnormalised. forward + 0.65*right is about 1.19 long, and Raycast
 		// normalises the direction, so the ray leans about 33 degrees to the side.
 		rayEnd = this.frontPos.forward + base.transform.right * 0.65f;
-		RaycastHit closestColliderCar2 = this.getClosestColliderCar(rayStart, rayEnd, 18f);
+		RaycastHit rightHit = this.getClosestColliderCar(rayStart, rayEnd, 18f);
 		rayStart = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -1f;
 		rayEnd = this.frontPos.forward + this.frontPos.right * -0.65f;
-		RaycastHit closestColliderCar3 = this.getClosestColliderCar(rayStart, rayEnd, 18f);
+		RaycastHit leftHit = this.getClosestColliderCar(rayStart, rayEnd, 18f);
 		if (this.collision)
 		{
 			this.frontCollision = false;
-			if (closestColliderCar.collider != null && closestColliderCar.distance < 22f)
+			if (frontHit.collider != null && frontHit.distance < 22f)
 			{
 				this.frontCollision = true;
 			}
-			if (closestColliderCar.collider != null && this.frontCollision)
+			if (frontHit.collider != null && this.frontCollision)
 			{
-				if (closestColliderCar.distance < 15f && !this.checkForPlayerBusBehind())
+				if (frontHit.distance < 15f && !this.checkForPlayerBusBehind())
 				{
 					this.aiMove.stop();
 					base.transform.position += base.transform.forward * UnityEngine.Random.Range(-1f, -10f) * Time.deltaTime;
 					this.backTime = Time.time + 1f;
 					// When the player bus is nearly stationary in front, the car halts and resets
 					// its collision timer instead of reversing.
-					if (closestColliderCar.collider.gameObject.CompareTag("PlayerBus") && GameManager.ins.getSpeed() < 1f)
+					if (frontHit.collider.gameObject.CompareTag("PlayerBus") && GameManager.ins.getSpeed() < 1f)
 					{
 						this.backTime = 0f;
 						this.aiMove.stop();
 						this.aiMove.setCollisionTime(0f);
 					}
 				}
-				else if (closestColliderCar.distance < 22f && !this.checkForPlayerBusBehind())
+				else if (frontHit.distance < 22f && !this.checkForPlayerBusBehind())
 				{
 					this.aiMove.stopSlowly();
 				}
-				if (closestColliderCar.distance < 22f)
+				if (frontHit.distance < 22f)
 				{
 					this.aiMove.changeLane();
 				}
 				// A faster car ahead and more than 10 units away clears the front flag, so the gap
 				// is not treated as blocking.
-				if (closestColliderCar.collider.gameObject.CompareTag("AICar") && closestColliderCar.collider.gameObject.transform.parent.parent.GetComponent<AIMove>().getSpeed() > speed && closestColliderCar.distance > 10f)
+				if (frontHit.collider.gameObject.CompareTag("AICar") && frontHit.collider.gameObject.transform.parent.parent.GetComponent<AIMove>().getSpeed() > speed && frontHit.distance > 10f)
 				{
 					this.frontCollision = false;
 				}
 			}
 			this.rightCollision = false;
-			if (closestColliderCar2.collider != null && closestColliderCar2.distance <= 6f)
+			if (rightHit.collider != null && rightHit.distance <= 6f)
 			{
 				this.rightCollision = true;
 			}
-			if (closestColliderCar2.collider != null && this.rightCollision)
+			if (rightHit.collider != null && this.rightCollision)
 			{
 				// With nothing straight ahead, a stopped car that is very close on the right backs
 				// up and steers left for one second, unless the bus is on its left.
-				if (closestColliderCar.collider == null && closestColliderCar2.distance <= 4f && !this.checkForPlayerBusLeft() && speed < 1f)
+				if (frontHit.collider == null && rightHit.distance <= 4f && !this.checkForPlayerBusLeft() && speed < 1f)
 				{
 					base.transform.eulerAngles += new Vector3(0f, UnityEngine.Random.Range(-10f, -20f) * Time.deltaTime, 0f);
 					base.transform.position += base.transform.forward * -4f * Time.deltaTime;
 					this.backTime = Time.time + 1f;
 					this.leftTime = Time.time + 1f;
 					this.aiMove.stopSlowly();
-					if (closestColliderCar2.collider.gameObject.CompareTag("PlayerBus") && GameManager.ins.getSpeed() < 1f)
+					if (rightHit.collider.gameObject.CompareTag("PlayerBus") && GameManager.ins.getSpeed() < 1f)
 					{
 						this.backTime = 0f;
 						this.leftTime = 0f;
 						this.aiMove.stop();
 						this.aiMove.setCollisionTime(0f);
 					}
-					if (closestColliderCar2.collider.gameObject.CompareTag("PlayerBus"))
+					if (rightHit.collider.gameObject.CompareTag("PlayerBus"))
 					{
 						this.leftTime = 0f;
 					}
 				}
-				if (closestColliderCar2.distance <= 4f)
+				if (rightHit.distance <= 4f)
 				{
 					this.aiMove.stop();
 					this.aiMove.changeLane();
 				}
-				else if (closestColliderCar2.distance <= 6f)
+				else if (rightHit.distance <= 6f)
 				{
 					this.aiMove.stopSlowly();
-					if (closestColliderCar2.collider.gameObject.CompareTag("PlayerBus") && GameManager.ins.getSpeed() < 1f)
+					if (rightHit.collider.gameObject.CompareTag("PlayerBus") && GameManager.ins.getSpeed() < 1f)
 					{
 						this.aiMove.stop();
 						this.aiMove.setCollisionTime(0f);
 					}
 				}
-				if (closestColliderCar2.distance <= 6f && closestColliderCar2.collider.gameObject.CompareTag("PlayerBus"))
+				if (rightHit.distance <= 6f && rightHit.collider.gameObject.CompareTag("PlayerBus"))
 				{
 					this.aiMove.stop();
 					if (speed < 1f)
@@ -323,30 +317,30 @@ public class AICollision : MonoBehaviour
 				}
 			}
 			this.leftCollision = false;
-			if (closestColliderCar3.collider != null && closestColliderCar3.distance <= 6f)
+			if (leftHit.collider != null && leftHit.distance <= 6f)
 			{
 				this.leftCollision = true;
 			}
-			if (closestColliderCar3.collider != null && this.leftCollision)
+			if (leftHit.collider != null && this.leftCollision)
 			{
-				if (closestColliderCar3.distance <= 4f)
+				if (leftHit.distance <= 4f)
 				{
 					this.aiMove.stop();
 				}
-				else if (closestColliderCar3.distance <= 6f)
+				else if (leftHit.distance <= 6f)
 				{
 					this.aiMove.stopSlowly();
-					if (closestColliderCar3.collider.gameObject.CompareTag("PlayerBus"))
+					if (leftHit.collider.gameObject.CompareTag("PlayerBus"))
 					{
 						this.leftTime = 0f;
 					}
-					if (closestColliderCar3.collider.gameObject.CompareTag("PlayerBus") && GameManager.ins.getSpeed() < 1f)
+					if (leftHit.collider.gameObject.CompareTag("PlayerBus") && GameManager.ins.getSpeed() < 1f)
 					{
 						this.aiMove.stop();
 						this.aiMove.setCollisionTime(0f);
 					}
 				}
-				if (closestColliderCar3.distance <= 6f && closestColliderCar3.collider.gameObject.CompareTag("PlayerBus"))
+				if (leftHit.distance <= 6f && leftHit.collider.gameObject.CompareTag("PlayerBus"))
 				{
 					this.aiMove.stop();
 					if (speed < 1f)

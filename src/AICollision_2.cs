@@ -25,37 +25,31 @@ public class AICollision_2 : MonoBehaviour
 
 	private float getAngleDiff(Transform t1, Transform t2)
 	{
-		float result = Quaternion.Angle(t1.rotation, t2.rotation);
-		return result;
+		return Quaternion.Angle(t1.rotation, t2.rotation);
 	}
 
 	private bool checkColliderTag(Transform self, RaycastHit hit, string tag)
 	{
-		bool result = false;
-		if (hit.collider && hit.collider.gameObject.CompareTag(tag) && hit.collider.gameObject.transform.parent.parent != self)
-		{
-			result = true;
-		}
-		return result;
+		return hit.collider && hit.collider.gameObject.CompareTag(tag) && hit.collider.gameObject.transform.parent.parent != self;
 	}
 
 	public RaycastHit getClosestColliderCar(Vector3 rayStart, Vector3 rayEnd, float rayDist)
 	{
 		RaycastHit resultHit = default(RaycastHit);
-		foreach (RaycastHit item in Physics.RaycastAll(rayStart, rayEnd, rayDist))
+		foreach (RaycastHit hit in Physics.RaycastAll(rayStart, rayEnd, rayDist))
 		{
-			if (!this.checkColliderTag(base.transform, item, "AICar") && !this.checkColliderTag(base.transform, item, "PlayerBus") && !this.checkColliderTag(base.transform, item, "Human"))
+			if (!this.checkColliderTag(base.transform, hit, "AICar") && !this.checkColliderTag(base.transform, hit, "PlayerBus") && !this.checkColliderTag(base.transform, hit, "Human"))
 			{
 				continue;
 			}
 			this.collision = true;
 			if (resultHit.collider == null)
 			{
-				resultHit = item;
+				resultHit = hit;
 			}
-			else if (resultHit.distance > item.distance)
+			else if (resultHit.distance > hit.distance)
 			{
-				resultHit = item;
+				resultHit = hit;
 			}
 		}
 		return resultHit;
@@ -68,8 +62,8 @@ public class AICollision_2 : MonoBehaviour
 		{
 			if (this.checkColliderTag(base.transform, hit, "LightViolation"))
 			{
-				Transform transform = hit.collider.gameObject.transform.FindChild("Front");
-				float angleDiff = this.getAngleDiff(transform, base.transform);
+				Transform front = hit.collider.gameObject.transform.FindChild("Front");
+				float angleDiff = this.getAngleDiff(front, base.transform);
 				if (angleDiff > 150f)
 				{
 					result = hit;
@@ -108,11 +102,11 @@ public class AICollision_2 : MonoBehaviour
 	{
 		// A single sphere, radius 4, centred 10 units ahead of the front point, with no distance
 		// precheck to the bus.
-		Vector3 b = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * 10f;
-		Collider[] array = Physics.OverlapSphere(b, 4f);
-		for (int i = 0; i < array.Length; i++)
+		Vector3 center = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * 10f;
+		Collider[] colliders = Physics.OverlapSphere(center, 4f);
+		for (int i = 0; i < colliders.Length; i++)
 		{
-			if (array[i].gameObject.CompareTag("PlayerBus"))
+			if (colliders[i].gameObject.CompareTag("PlayerBus"))
 			{
 				return true;
 			}
@@ -137,37 +131,37 @@ public class AICollision_2 : MonoBehaviour
 		float realSpeed = this.aiMove.getRealSpeed();
 		Vector3 rayStart = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -10f;
 		Vector3 rayEnd = this.frontPos.forward;
-		RaycastHit closestColliderCar = this.getClosestColliderCar(rayStart, rayEnd, 30f);
+		RaycastHit frontHit = this.getClosestColliderCar(rayStart, rayEnd, 30f);
 		rayStart = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -1f;
 		rayEnd = this.frontPos.forward + base.transform.right * 0.6f;
-		RaycastHit closestColliderCar2 = this.getClosestColliderCar(rayStart, rayEnd, 18f);
+		RaycastHit rightHit = this.getClosestColliderCar(rayStart, rayEnd, 18f);
 		rayStart = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -1f;
 		rayEnd = this.frontPos.forward + this.frontPos.right * -0.6f;
-		RaycastHit closestColliderCar3 = this.getClosestColliderCar(rayStart, rayEnd, 18f);
+		RaycastHit leftHit = this.getClosestColliderCar(rayStart, rayEnd, 18f);
 		if (this.collision)
 		{
-			if (closestColliderCar.collider != null)
+			if (frontHit.collider != null)
 			{
 				// The front ray starts 10 units back, so a hit under 10 means something at or
 				// behind the car's front point. In that case the car reverses for a second.
-				if (closestColliderCar.distance < 10f)
+				if (frontHit.distance < 10f)
 				{
 					base.transform.position += base.transform.forward * UnityEngine.Random.Range(-1f, -10f) * Time.deltaTime;
 					this.backTime = Time.time + 1f;
-					if (closestColliderCar.collider.gameObject.CompareTag("PlayerBus") && GameManager.ins.getSpeed() < 1f)
+					if (frontHit.collider.gameObject.CompareTag("PlayerBus") && GameManager.ins.getSpeed() < 1f)
 					{
 						this.backTime = 0f;
 						this.aiMove.stop();
 						this.aiMove.setCollisionTime(0f);
 					}
 				}
-				else if (closestColliderCar.distance < 15f)
+				else if (frontHit.distance < 15f)
 				{
 					if (speed < 1f)
 					{
 						base.transform.position += base.transform.forward * -4f * Time.deltaTime;
 						this.backTime = Time.time + 1f;
-						if (closestColliderCar.collider.gameObject.CompareTag("PlayerBus") && GameManager.ins.getSpeed() < 1f)
+						if (frontHit.collider.gameObject.CompareTag("PlayerBus") && GameManager.ins.getSpeed() < 1f)
 						{
 							this.backTime = 0f;
 							this.aiMove.stop();
@@ -177,84 +171,84 @@ public class AICollision_2 : MonoBehaviour
 					this.aiMove.stopSlowly();
 				}
 				// Any hit at all on the 30-unit front ray requests a lane change.
-				if (closestColliderCar.distance < 30f)
+				if (frontHit.distance < 30f)
 				{
 					this.aiMove.changeLane();
 				}
 				// A faster car well ahead (beyond 15) clears the block and restarts this car after
 				// a random 0.1–0.5 s delay. Otherwise a slower car ahead caps this car's real
 				// speed to its own.
-				if (closestColliderCar.collider.gameObject.CompareTag("AICar") && closestColliderCar.collider.gameObject.transform.parent.parent.GetComponent<AIMove_2>().getSpeed() > speed && closestColliderCar.distance > 15f)
+				if (frontHit.collider.gameObject.CompareTag("AICar") && frontHit.collider.gameObject.transform.parent.parent.GetComponent<AIMove_2>().getSpeed() > speed && frontHit.distance > 15f)
 				{
 					this.collision = false;
 					this.aiMove.startMoveInTime(UnityEngine.Random.Range(0.1f, 0.5f));
 				}
-				else if (closestColliderCar.collider.gameObject.CompareTag("AICar") && closestColliderCar.collider.gameObject.transform.parent.parent.GetComponent<AIMove_2>().getRealSpeed() < realSpeed)
+				else if (frontHit.collider.gameObject.CompareTag("AICar") && frontHit.collider.gameObject.transform.parent.parent.GetComponent<AIMove_2>().getRealSpeed() < realSpeed)
 				{
-					this.aiMove.setRealSpeed(closestColliderCar.collider.gameObject.transform.parent.parent.GetComponent<AIMove_2>().getRealSpeed());
+					this.aiMove.setRealSpeed(frontHit.collider.gameObject.transform.parent.parent.GetComponent<AIMove_2>().getRealSpeed());
 				}
 			}
-			if (closestColliderCar2.collider != null)
+			if (rightHit.collider != null)
 			{
 				// A side hit with nothing in front and farther than 4 units is not treated as
 				// blocking. The stop and slow calls below still run.
-				if (closestColliderCar.collider == null && closestColliderCar2.distance > 4f)
+				if (frontHit.collider == null && rightHit.distance > 4f)
 				{
 					this.collision = false;
 				}
-				else if (closestColliderCar.collider == null && closestColliderCar2.distance <= 4f && speed < 1f)
+				else if (frontHit.collider == null && rightHit.distance <= 4f && speed < 1f)
 				{
 					base.transform.eulerAngles += new Vector3(0f, UnityEngine.Random.Range(-10f, -20f) * Time.deltaTime, 0f);
 					base.transform.position += base.transform.forward * -4f * Time.deltaTime;
 					this.backTime = Time.time + 1f;
 					this.leftTime = Time.time + 1f;
 					this.aiMove.stopSlowly();
-					if (closestColliderCar2.collider.gameObject.CompareTag("PlayerBus") && GameManager.ins.getSpeed() < 1f)
+					if (rightHit.collider.gameObject.CompareTag("PlayerBus") && GameManager.ins.getSpeed() < 1f)
 					{
 						this.backTime = 0f;
 						this.leftTime = 0f;
 						this.aiMove.stop();
 						this.aiMove.setCollisionTime(0f);
 					}
-					if (closestColliderCar2.collider.gameObject.CompareTag("PlayerBus"))
+					if (rightHit.collider.gameObject.CompareTag("PlayerBus"))
 					{
 						this.leftTime = 0f;
 					}
 				}
-				if (closestColliderCar2.distance <= 4f)
+				if (rightHit.distance <= 4f)
 				{
 					this.aiMove.stop();
 					this.aiMove.changeLane();
 				}
-				else if (closestColliderCar2.distance <= 6f)
+				else if (rightHit.distance <= 6f)
 				{
 					this.aiMove.stopSlowly();
-					if (closestColliderCar2.collider.gameObject.CompareTag("PlayerBus") && GameManager.ins.getSpeed() < 1f)
+					if (rightHit.collider.gameObject.CompareTag("PlayerBus") && GameManager.ins.getSpeed() < 1f)
 					{
 						this.aiMove.stop();
 						this.aiMove.setCollisionTime(0f);
 					}
 				}
 			}
-			if (closestColliderCar3.collider != null)
+			if (leftHit.collider != null)
 			{
 				// A car within 4 units on the right still blocks.
-				if (closestColliderCar.collider == null && closestColliderCar3.distance > 4f && (closestColliderCar2.collider == null || closestColliderCar2.distance > 4f))
+				if (frontHit.collider == null && leftHit.distance > 4f && (rightHit.collider == null || rightHit.distance > 4f))
 				{
 					this.collision = false;
 				}
-				if (closestColliderCar3.distance <= 4f)
+				if (leftHit.distance <= 4f)
 				{
 					this.aiMove.stop();
 				}
-				else if (closestColliderCar3.distance <= 6f)
+				else if (leftHit.distance <= 6f)
 				{
 					this.aiMove.stopSlowly();
-					if (closestColliderCar3.collider.gameObject.CompareTag("PlayerBus"))
+					if (leftHit.collider.gameObject.CompareTag("PlayerBus"))
 					{
 						this.leftTime = 0f;
 					}
-					if (closestColliderCar3.collider.gameObject.CompareTag("PlayerBus") && GameManager.ins.getSpeed() < 1f)
+					if (leftHit.collider.gameObject.CompareTag("PlayerBus") && GameManager.ins.getSpeed() < 1f)
 					{
 						this.aiMove.stop();
 						this.aiMove.setCollisionTime(0f);
@@ -267,7 +261,7 @@ public class AICollision_2 : MonoBehaviour
 		if (this.aiMove.getCollisionTime() > 25f && speed < 0.2f)
 		{
 			float d = 1f;
-			if (closestColliderCar2.collider != null)
+			if (rightHit.collider != null)
 			{
 				d = -1f;
 			}
