@@ -134,7 +134,7 @@ public class AIMove_2 : MonoBehaviour  {
 
             return;
         }
-        int randIndex = (int)Random.Range(0, wayPoints.Length);
+        int randIndex = Random.Range(0, wayPoints.Length);
         float dist = (wayPoints[randIndex].position - playerBus.position).magnitude;
         if (dist < 1000f && dist > 500f)
         {
@@ -316,8 +316,7 @@ public class AIMove_2 : MonoBehaviour  {
         rotateSpeed = 5;
         Vector3 dir = (rightLane - transform.position);
         dir.Normalize();
-        float sfactor = dir.magnitude;
-        rotateSpeed *= sfactor;
+        rotateSpeed *= dir.magnitude;
         //rotation
         targetLookAtPoint = Vector3.Slerp(transform.forward, targetLookAtPoint
              , Time.deltaTime * rotateSpeed
@@ -807,14 +806,13 @@ public class AIMove_2 : MonoBehaviour  {
             //keep on the right
             transform.position += transform.right * Time.deltaTime * 1f;
         }
-        // Turn rate grows with speed but is clamped to 1..1.7; dir is normalized so sfactor is 1
-        // except for a zero vector, where it becomes 0 and stops the turn.
+        // Turn rate grows with speed but is clamped to 1..1.7; dir is normalized, so its magnitude
+        // is 1 except for a zero vector, where it becomes 0 and stops the turn.
         rotateSpeed = speed * 0.07f;
         rotateSpeed = Mathf.Clamp(rotateSpeed, 1f, 1.7f);
         Vector3 dir = (rightLane - transform.position);
         dir.Normalize();
-        float sfactor = dir.magnitude;
-        rotateSpeed *= sfactor;
+        rotateSpeed *= dir.magnitude;
         //rotation
         targetLookAtPoint = Vector3.Slerp(transform.forward, targetLookAtPoint
              , Time.deltaTime * rotateSpeed
@@ -871,15 +869,15 @@ public class AIMove_2 : MonoBehaviour  {
         if (target == null){
             return false;
         }
-        bool b = false;
+        bool found = false;
         // Maps the chosen collider back to its index; if it is not in wayPoints, currentWayPoint
         // is left unchanged yet true is still returned.
         for (int i = 0; i < wayPoints.Length; i++){
             if (wayPoints[i] == target.gameObject.transform){
                 currentWayPoint = i;
-                b = true;
+                found = true;
             }
-            if (b)
+            if (found)
             {
                 break;
             }
@@ -952,13 +950,13 @@ public class AIMove_2 : MonoBehaviour  {
         }
 
         int ret = currentWayPoint;
-        bool b = false;
+        bool found = false;
         for (int i = 0; i < wayPoints.Length; i++){
             if (wayPoints[i] == target.gameObject.transform){
                 ret = i;                
-                b = true;
+                found = true;
             }
-            if (b)
+            if (found)
             {
                 break;
             }
@@ -1012,15 +1010,12 @@ public class AIMove_2 : MonoBehaviour  {
 
     float getAngleDiff(Transform self, Transform other){
         // Raw yaw difference without wrap-around, so 350 against 10 gives 340, not 20.
-        float diff = Mathf.Abs(self.eulerAngles.y - other.eulerAngles.y);
-
-        return diff;
+        return Mathf.Abs(self.eulerAngles.y - other.eulerAngles.y);
     }
 
     float getAngle(Vector3 selfPos, Vector3 otherPos, Vector3 selfForward){
         Vector3 targetDir = otherPos - selfPos;
-        float angle = Vector3.Angle(targetDir, selfForward);
-        return angle;
+        return Vector3.Angle(targetDir, selfForward);
     }
     int getWaypointIndex(Transform wp){
         for (int i = 0; i < wayPoints.Length; i++){
@@ -1218,12 +1213,12 @@ public class AIMove_2 : MonoBehaviour  {
 
         rayStart = self.position + new Vector3(0, 2, 0) + self.forward * -1;
         rayEnd = self.forward + transform.right * .7f;
-        RaycastHit leftHit = getClosestCollider(rayStart, rayEnd, 18);
+        RaycastHit rightHit = getClosestCollider(rayStart, rayEnd, 18);
         Debug.DrawRay(rayStart, rayEnd * 18f, Color.green);
 
         rayStart = frontPos.position + new Vector3(0, 2, 0) + frontPos.forward * -1;
         rayEnd = frontPos.forward + frontPos.right * (-.7f);
-        RaycastHit rightHit = getClosestCollider(rayStart, rayEnd, 18);
+        RaycastHit leftHit = getClosestCollider(rayStart, rayEnd, 18);
         Debug.DrawRay(rayStart, rayEnd * 18f, Color.green);
 
         // Turn timers are cleared before the handlers run, so a manual turn lasts only while a
@@ -1231,12 +1226,9 @@ public class AIMove_2 : MonoBehaviour  {
         // guarantee.
         turnLeftTime = 0f;
         turnRightTime = 0f;
-        // The left and right hits are passed in swapped order, so inside the handlers the
-        // parameter named left holds the ray cast toward transform.right and the one named right
-        // holds the ray toward -frontPos.right.
-        handleFrontCollider(frontHit, rightHit, leftHit);
-        handleLeftCollider(frontHit, rightHit, leftHit);
-        handleRightCollider(frontHit, rightHit, leftHit);
+        handleFrontCollider(frontHit, leftHit, rightHit);
+        handleLeftCollider(frontHit, leftHit, rightHit);
+        handleRightCollider(frontHit, leftHit, rightHit);
         checkForPlayerBus();
 
         //trafficlights
@@ -1292,10 +1284,10 @@ public class AIMove_2 : MonoBehaviour  {
         int layerMask = 1 << 8; // layer player
 
         playerBusCollision = false;
-        Vector3 rayStart = frontPos.position + new Vector3(0, 2, 0) + frontPos.forward * 5;
+        Vector3 center = frontPos.position + new Vector3(0, 2, 0) + frontPos.forward * 5;
         // Although a player layer mask is built, the sphere checks all layers and relies on the
         // PlayerBus tag.
-        Collider[] col = Physics.OverlapSphere(rayStart, 4f);
+        Collider[] col = Physics.OverlapSphere(center, 4f);
         for (int k = 0; k < col.Length; k++){
             if (col[k].gameObject.CompareTag("PlayerBus")){
                 playerBusCollision = true;
