@@ -266,29 +266,28 @@ public class AIMove : MonoBehaviour
 		// stays level.
 		wayPoints [currentWayPoint].eulerAngles = new Vector3 (0, wayPoints [currentWayPoint].eulerAngles.y, 0);
 		rightLane = wayPoints [currentWayPoint].position;
-		float x = 3;
+		float laneDist = 3;
 		// Lateral offset from the waypoint: 3 units for the normal lane, 9.5 units while
 		// busLaneTime is active; reverse cars mirror it to the other side.
 		if (busLaneTime > Time.time) {
-			x = 9.5f;
+			laneDist = 9.5f;
 		}
 
 		if (reverse) {
-			rightLane += wayPoints [currentWayPoint].transform.right * -x;
+			rightLane += wayPoints [currentWayPoint].transform.right * -laneDist;
 		} else {
-			rightLane += wayPoints [currentWayPoint].transform.right * x;
+			rightLane += wayPoints [currentWayPoint].transform.right * laneDist;
 		}
 		rightLane.y = 0.3f;
 		targetLookAtPoint = rightLane - this.transform.position;
 		targetLookAtPoint = new Vector3 (targetLookAtPoint.x, transform.position.y, targetLookAtPoint.z);
 		targetLookAtPoint.Normalize ();
 		turnSpeed = 5;
-		Vector3 snapDist = rightLane - this.transform.position;
-		snapDist.Normalize ();
-		// snapDist is normalized just above, so magnitude is 1, or 0 when the car sits exactly on
+		Vector3 dir = rightLane - this.transform.position;
+		dir.Normalize ();
+		// dir is normalized just above, so its magnitude is 1, or 0 when the car sits exactly on
 		// the lane point, and turnSpeed stays 5 otherwise.
-		float magnitude = snapDist.magnitude;
-		turnSpeed *= magnitude;
+		turnSpeed *= dir.magnitude;
 		
 		// Blends the current heading toward the lane point at a rate of 5 per second, then applies
 		// yaw only.
@@ -357,8 +356,8 @@ public class AIMove : MonoBehaviour
 		} else if (nextWayPoint == -1) {
 			nextWayPoint = wayPoints.Length - 1;
 		}
-		Transform test = wayPoints [nextWayPoint];
-		Vector3 heading = test.position - wayPoints [currentWayPoint].position;
+		Transform next = wayPoints [nextWayPoint];
+		Vector3 heading = next.position - wayPoints [currentWayPoint].position;
 		Vector3 f = wayPoints [currentWayPoint].forward * side;
 		float angle = Vector3.Angle (heading, f);
 		// A turn of more than 80 degrees to the next waypoint forces the lane on the inner side,
@@ -367,8 +366,8 @@ public class AIMove : MonoBehaviour
 		if (angle > 80) {
 			Vector3 r = wayPoints [currentWayPoint].position + wayPoints [currentWayPoint].right * 10.0f * side;
 			Vector3 l = wayPoints [currentWayPoint].position + wayPoints [currentWayPoint].right * -10.0f * side;
-			float distanceR = (test.position - r).magnitude;
-			float distanceL = (test.position - l).magnitude;
+			float distanceR = (next.position - r).magnitude;
+			float distanceL = (next.position - l).magnitude;
 			if (distanceR > distanceL) {
 				forceLeftLane ();
 			} else {
