@@ -100,8 +100,7 @@ public class ArticulatedBus : MonoBehaviour {
 	}
 	
 	float getAngleDiff(Transform t1, Transform t2){
-		float	ret = Quaternion.Angle(t1.rotation, t2.rotation);
-		return ret;
+		return Quaternion.Angle(t1.rotation, t2.rotation);
 	}
 
 	void FixedUpdate () {

@@ -186,7 +186,7 @@ public class BusStopManager : MonoBehaviour {
 		unLoadingPos = GameManager.ins.getBus().FindChild("UnloadingPos");
 		Vector3 pos = unLoadingPos.position;
 			pos += unLoadingPos.forward * Random.Range(0.15f, 2.5f);
-		Transform t = Instantiate(passengerModels[passengerIndex], new Vector3(pos.x, pos.y, pos.z), unLoadingPos.rotation) as Transform;
+		Transform t = Instantiate(passengerModels[passengerIndex], pos, unLoadingPos.rotation) as Transform;
 		
 		if(destroyTime > 0.0f)
 			Destroy(t.gameObject, destroyTime);

@@ -28,8 +28,8 @@ public class LightViolation : MonoBehaviour {
 			if (angleDiff <= 90) {
 				return;
 			}
-			Vector3 enemyDir = (other.gameObject.transform.position - target.position).normalized;
-			float dot = Vector3.Dot(enemyDir, target.forward);
+			Vector3 busDir = (other.gameObject.transform.position - target.position).normalized;
+			float dot = Vector3.Dot(busDir, target.forward);
 			// A dot product between -0.1 and -0.4 puts the bus slightly behind the light's front
 			// point at an angle.
 			if (dot < -0.1f && dot > -0.4f) {
@@ -40,8 +40,6 @@ public class LightViolation : MonoBehaviour {
 
 	float getAngleDiff(Transform t1, Transform t2) {
 		
-		float angle = Quaternion.Angle(t1.rotation, t2.rotation);
-		
-		return angle;
+		return Quaternion.Angle(t1.rotation, t2.rotation);
 	}
 }
