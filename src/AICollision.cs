@@ -39,12 +39,12 @@ public class AICollision : MonoBehaviour
 		return hit.collider && hit.collider.gameObject.CompareTag(tag) && hit.collider.gameObject.transform.parent.parent != self;
 	}
 
-	public RaycastHit getClosestColliderCar(Vector3 rayStart, Vector3 rayEnd, float rayDist)
+	public RaycastHit getClosestColliderCar(Vector3 rayStart, Vector3 rayDir, float rayDist)
 	{
 		RaycastHit resultHit = default(RaycastHit);
 		// RaycastAll returns hits in no set order, so the nearest one is found by comparing
 		// distances.
-		foreach (RaycastHit hit in Physics.RaycastAll(rayStart, rayEnd, rayDist))
+		foreach (RaycastHit hit in Physics.RaycastAll(rayStart, rayDir, rayDist))
 		{
 			if (!this.checkColliderTag(base.transform, hit, "AICar") && !this.checkColliderTag(base.transform, hit, "PlayerBus") && !this.checkColliderTag(base.transform, hit, "Human"))
 			{
@@ -65,10 +65,10 @@ public class AICollision : MonoBehaviour
 		return resultHit;
 	}
 
-	private RaycastHit checkTrafficLight(Vector3 rayStart, Vector3 rayEnd, float rayDist)
+	private RaycastHit checkTrafficLight(Vector3 rayStart, Vector3 rayDir, float rayDist)
 	{
 		RaycastHit result = default(RaycastHit);
-		foreach (RaycastHit hit in Physics.RaycastAll(rayStart, rayEnd, rayDist))
+		foreach (RaycastHit hit in Physics.RaycastAll(rayStart, rayDir, rayDist))
 		{
 			if (this.checkColliderTag(base.transform, hit, "LightViolation"))
 			{
@@ -215,16 +215,16 @@ public class AICollision : MonoBehaviour
 		// units ahead, and its distances are measured from that start. The thresholds of 22 and 15
 		// below therefore mean roughly 12 and 5 units past the front.
 		Vector3 rayStart = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -10f;
-		Vector3 rayEnd = this.frontPos.forward;
-		RaycastHit frontHit = this.getClosestColliderCar(rayStart, rayEnd, 30f);
+		Vector3 rayDir = this.frontPos.forward;
+		RaycastHit frontHit = this.getClosestColliderCar(rayStart, rayDir, 30f);
 		rayStart = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -1f;
 		// The diagonal rays are unnormalised. forward + 0.65*right is about 1.19 long, and Raycast
 		// normalises the direction, so the ray leans about 33 degrees to the side.
-		rayEnd = this.frontPos.forward + base.transform.right * 0.65f;
-		RaycastHit rightHit = this.getClosestColliderCar(rayStart, rayEnd, 18f);
+		rayDir = this.frontPos.forward + base.transform.right * 0.65f;
+		RaycastHit rightHit = this.getClosestColliderCar(rayStart, rayDir, 18f);
 		rayStart = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -1f;
-		rayEnd = this.frontPos.forward + this.frontPos.right * -0.65f;
-		RaycastHit leftHit = this.getClosestColliderCar(rayStart, rayEnd, 18f);
+		rayDir = this.frontPos.forward + this.frontPos.right * -0.65f;
+		RaycastHit leftHit = this.getClosestColliderCar(rayStart, rayDir, 18f);
 		if (this.collision)
 		{
 			this.frontCollision = false;
@@ -371,10 +371,10 @@ public class AICollision : MonoBehaviour
 			this.leftTime = 0f;
 		}
 		rayStart = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -1f;
-		rayEnd = this.frontPos.forward;
+		rayDir = this.frontPos.forward;
 		// Traffic lights are checked last so that a red light can set collision after the
 		// clear-out step above.
-		this.checkTrafficLight(rayStart, rayEnd, 20f);
+		this.checkTrafficLight(rayStart, rayDir, 20f);
 		this.checkCollisionTime = Time.time + UnityEngine.Random.Range(0.05f, 0.1f);
 		return this.collision;
 	}

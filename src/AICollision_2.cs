@@ -33,10 +33,10 @@ public class AICollision_2 : MonoBehaviour
 		return hit.collider && hit.collider.gameObject.CompareTag(tag) && hit.collider.gameObject.transform.parent.parent != self;
 	}
 
-	public RaycastHit getClosestColliderCar(Vector3 rayStart, Vector3 rayEnd, float rayDist)
+	public RaycastHit getClosestColliderCar(Vector3 rayStart, Vector3 rayDir, float rayDist)
 	{
 		RaycastHit resultHit = default(RaycastHit);
-		foreach (RaycastHit hit in Physics.RaycastAll(rayStart, rayEnd, rayDist))
+		foreach (RaycastHit hit in Physics.RaycastAll(rayStart, rayDir, rayDist))
 		{
 			if (!this.checkColliderTag(base.transform, hit, "AICar") && !this.checkColliderTag(base.transform, hit, "PlayerBus") && !this.checkColliderTag(base.transform, hit, "Human"))
 			{
@@ -55,10 +55,10 @@ public class AICollision_2 : MonoBehaviour
 		return resultHit;
 	}
 
-	private RaycastHit checkTrafficLight(Vector3 rayStart, Vector3 rayEnd, float rayDist)
+	private RaycastHit checkTrafficLight(Vector3 rayStart, Vector3 rayDir, float rayDist)
 	{
 		RaycastHit result = default(RaycastHit);
-		foreach (RaycastHit hit in Physics.RaycastAll(rayStart, rayEnd, rayDist))
+		foreach (RaycastHit hit in Physics.RaycastAll(rayStart, rayDir, rayDist))
 		{
 			if (this.checkColliderTag(base.transform, hit, "LightViolation"))
 			{
@@ -130,14 +130,14 @@ public class AICollision_2 : MonoBehaviour
 		float speed = this.aiMove.getSpeed();
 		float realSpeed = this.aiMove.getRealSpeed();
 		Vector3 rayStart = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -10f;
-		Vector3 rayEnd = this.frontPos.forward;
-		RaycastHit frontHit = this.getClosestColliderCar(rayStart, rayEnd, 30f);
+		Vector3 rayDir = this.frontPos.forward;
+		RaycastHit frontHit = this.getClosestColliderCar(rayStart, rayDir, 30f);
 		rayStart = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -1f;
-		rayEnd = this.frontPos.forward + base.transform.right * 0.6f;
-		RaycastHit rightHit = this.getClosestColliderCar(rayStart, rayEnd, 18f);
+		rayDir = this.frontPos.forward + base.transform.right * 0.6f;
+		RaycastHit rightHit = this.getClosestColliderCar(rayStart, rayDir, 18f);
 		rayStart = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -1f;
-		rayEnd = this.frontPos.forward + this.frontPos.right * -0.6f;
-		RaycastHit leftHit = this.getClosestColliderCar(rayStart, rayEnd, 18f);
+		rayDir = this.frontPos.forward + this.frontPos.right * -0.6f;
+		RaycastHit leftHit = this.getClosestColliderCar(rayStart, rayDir, 18f);
 		if (this.collision)
 		{
 			if (frontHit.collider != null)
@@ -277,8 +277,8 @@ public class AICollision_2 : MonoBehaviour
 			this.leftTime = 0f;
 		}
 		rayStart = this.frontPos.position + new Vector3(0f, 2f, 0f) + this.frontPos.forward * -1f;
-		rayEnd = this.frontPos.forward;
-		this.checkTrafficLight(rayStart, rayEnd, 30f);
+		rayDir = this.frontPos.forward;
+		this.checkTrafficLight(rayStart, rayDir, 30f);
 		// Rechecks much more often than the other variant, every 0.01–0.02 s.
 		this.checkCollisionTime = Time.time + UnityEngine.Random.Range(0.01f, 0.02f);
 		return this.collision;

@@ -184,8 +184,8 @@ public class AIMove_2 : MonoBehaviour  {
             transform.rotation = wayPoints[currentWayPoint].rotation;
             transform.position -= transform.forward * Random.Range(30f, 60f);
             Vector3 rayStart = transform.position + new Vector3(0, 15, 0) + transform.forward*-5f;
-            Vector3 rayEnd = transform.up * -1;
-            RaycastHit rhInfo = transform.GetComponent<AICollision_2>().getClosestColliderCar(rayStart, rayEnd, 20f);
+            Vector3 rayDir = transform.up * -1;
+            RaycastHit rhInfo = transform.GetComponent<AICollision_2>().getClosestColliderCar(rayStart, rayDir, 20f);
             if (rhInfo.collider == null)
             {
                 found = true;
@@ -196,8 +196,8 @@ public class AIMove_2 : MonoBehaviour  {
                 {
                     transform.position = wayPoints[i].position;
                     rayStart = transform.position + new Vector3(0, 15, 0) + transform.forward * 1f;
-                    rayEnd = transform.up * -1;
-                    rhInfo = transform.GetComponent<AICollision_2>().getClosestColliderCar(rayStart, rayEnd, 20f);
+                    rayDir = transform.up * -1;
+                    rhInfo = transform.GetComponent<AICollision_2>().getClosestColliderCar(rayStart, rayDir, 20f);
                     if (rhInfo.collider == null)
                     {
                         found = true;
@@ -1207,19 +1207,19 @@ public class AIMove_2 : MonoBehaviour  {
         // The front ray starts 5 units behind frontPos and 2 up, so its 30-unit reach extends
         // about 25 units ahead.
         Vector3 rayStart = self.position + new Vector3(0, 2, 0) + self.forward * -5;
-        Vector3 rayEnd = self.forward;
-        RaycastHit frontHit = getClosestCollider(rayStart, rayEnd, 30);
-        Debug.DrawRay(rayStart, rayEnd * 30f, Color.green);
+        Vector3 rayDir = self.forward;
+        RaycastHit frontHit = getClosestCollider(rayStart, rayDir, 30);
+        Debug.DrawRay(rayStart, rayDir * 30f, Color.green);
 
         rayStart = self.position + new Vector3(0, 2, 0) + self.forward * -1;
-        rayEnd = self.forward + transform.right * .7f;
-        RaycastHit rightHit = getClosestCollider(rayStart, rayEnd, 18);
-        Debug.DrawRay(rayStart, rayEnd * 18f, Color.green);
+        rayDir = self.forward + transform.right * .7f;
+        RaycastHit rightHit = getClosestCollider(rayStart, rayDir, 18);
+        Debug.DrawRay(rayStart, rayDir * 18f, Color.green);
 
         rayStart = frontPos.position + new Vector3(0, 2, 0) + frontPos.forward * -1;
-        rayEnd = frontPos.forward + frontPos.right * (-.7f);
-        RaycastHit leftHit = getClosestCollider(rayStart, rayEnd, 18);
-        Debug.DrawRay(rayStart, rayEnd * 18f, Color.green);
+        rayDir = frontPos.forward + frontPos.right * (-.7f);
+        RaycastHit leftHit = getClosestCollider(rayStart, rayDir, 18);
+        Debug.DrawRay(rayStart, rayDir * 18f, Color.green);
 
         // Turn timers are cleared before the handlers run, so a manual turn lasts only while a
         // side probe keeps seeing something; the two-second deadline acts as a cap, not a
@@ -1233,8 +1233,8 @@ public class AIMove_2 : MonoBehaviour  {
 
         //trafficlights
         rayStart = frontPos.position + new Vector3(0, 2, 0) + frontPos.forward * -1;
-        rayEnd = frontPos.forward;
-        checkTrafficLight(rayStart, rayEnd, 30f);
+        rayDir = frontPos.forward;
+        checkTrafficLight(rayStart, rayDir, 30f);
 
         
         //other vehicles
@@ -1246,14 +1246,14 @@ public class AIMove_2 : MonoBehaviour  {
         return false;
     }
 
-    RaycastHit checkTrafficLight(Vector3 rayStart, Vector3 rayEnd, float rayDist){
+    RaycastHit checkTrafficLight(Vector3 rayStart, Vector3 rayDir, float rayDist){
         int layerMask = 1 << 13;
         // Cleared on every probe, so a red light only holds the car while the ray still hits it;
         // updateTrafficLightsCounter also clears it when the counter runs out.
         trafficLightCollision = false;
 
         RaycastHit rhInfo = new RaycastHit();
-        if (Physics.Raycast(rayStart, rayEnd, out rhInfo, rayDist, layerMask)){
+        if (Physics.Raycast(rayStart, rayDir, out rhInfo, rayDist, layerMask)){
             if (rhInfo.collider.gameObject.CompareTag("LightViolation")){
                 Transform rcFront = rhInfo.collider.gameObject.transform.FindChild("Front");
                 // The angle is a plain difference of world yaw values, so a light whose Front
@@ -1299,11 +1299,11 @@ public class AIMove_2 : MonoBehaviour  {
         }
     }
 
-    public RaycastHit getClosestCollider(Vector3 rayStart, Vector3 rayEnd, float rayDist){
+    public RaycastHit getClosestCollider(Vector3 rayStart, Vector3 rayDir, float rayDist){
         int layerMask = 1 << 8; // layer player
         layerMask += 1 << 12; // layer collider
         RaycastHit rhInfo = new RaycastHit();
-        if (Physics.Raycast(rayStart, rayEnd, out rhInfo, rayDist, layerMask)){
+        if (Physics.Raycast(rayStart, rayDir, out rhInfo, rayDist, layerMask)){
             return rhInfo;
         }
 
